@@ -1,5 +1,6 @@
 // The host's part, played here in place of the game and the loader: the content the game has loaded
 // before the plugin starts, the loader's start of the plugin, and the game's later calls. Not the game.
+using System.Linq;
 using Landfall.TABS;
 using UnityEngine;
 using ZalneRen;
@@ -12,6 +13,11 @@ namespace Example
     public class Content
     {
         public GameObject Sword, Bow, Arrow, MovingProjectile, StillProjectile, Explosion;
+
+        /// <summary>
+        /// The game's services; its ServiceLocator comes later, with its scene.
+        /// </summary>
+        public GameObject Services;
     }
 
     public static class Host
@@ -27,8 +33,10 @@ namespace Example
                 Arrow = new GameObject("Arrow"),
                 MovingProjectile = new GameObject("Spear"),
                 StillProjectile = new GameObject("Mine"),
-                Explosion = new GameObject("Explosion")
+                Explosion = new GameObject("Explosion"),
+                Services = new GameObject("Services")
             };
+            content.Services.AddComponent<GlobalSettingsHandler>();
             content.Sword.AddComponent<CollisionWeapon>();
             content.Bow.AddComponent<RangeWeapon>().ObjectToSpawn = content.Arrow;
             content.Arrow.AddComponent<MoveTransform>().velocity = new Vector3(0, 0, 40);
@@ -48,5 +56,16 @@ namespace Example
         /// As the loader does: a GameObject, then AddComponent.
         /// </summary>
         public static UManager LoadPlugin() => new GameObject("Plugins").AddComponent<UManager>();
+
+        public static void PlaceServiceLocator(Content content)
+        {
+            content.Services.AddComponent<ServiceLocator>();
+        }
+
+        /// <summary>
+        /// The settings menu's entry with this name, as the player finds it.
+        /// </summary>
+        public static SettingsInstance Entry(string name) =>
+            ServiceLocator.GetService<GlobalSettingsHandler>().BugsSettings.First(entry => entry.settingName == name);
     }
 }

@@ -149,6 +149,24 @@ namespace Landfall.TABS
 
         public event Action<float> OnSliderValueChanged;
 
+        /// <summary>
+        /// The game's menu calls this when the player picks an option.
+        /// </summary>
+        public void ChangeValue(int value)
+        {
+            currentValue = value;
+            OnValueChanged?.Invoke(value);
+        }
+
+        /// <summary>
+        /// The game's menu calls this when the player moves a slider.
+        /// </summary>
+        public void ChangeSliderValue(float value)
+        {
+            currentSliderValue = value;
+            OnSliderValueChanged?.Invoke(value);
+        }
+
         public enum SettingsType
         {
             Dropdown,

@@ -251,6 +251,27 @@ namespace UnityEngine
                 routines.Add(new KeyValuePair<MonoBehaviour, IEnumerator>(owner, routine));
             }
         }
+
+        /// <summary>
+        /// Sets Time.deltaTime, calls Update on the behaviours of active GameObjects, then steps
+        /// each routine whose behaviour still stands, unless a WaitUntil holds it.
+        /// </summary>
+        public static void RunFrame(float deltaTime)
+        {
+            Time.deltaTime = deltaTime;
+            foreach (MonoBehaviour behaviour in Object.Live<MonoBehaviour>().Where(b => b.gameObject.activeInHierarchy))
+            {
+                behaviour.GetType().GetMethod("Update", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.Invoke(behaviour, null);
+            }
+            foreach (KeyValuePair<MonoBehaviour, IEnumerator> routine in routines.ToList())
+            {
+                bool waiting = routine.Value.Current is WaitUntil wait && !wait.predicate();
+                if (!routine.Key || !waiting && !routine.Value.MoveNext())
+                {
+                    routines.Remove(routine);
+                }
+            }
+        }
     }
 
     public sealed class WaitUntil
