@@ -63,6 +63,55 @@ namespace Example
         }
 
         /// <summary>
+        /// A unit in the field: its root holds Unit, its body part a Rigidbody and a Collider.
+        /// </summary>
+        public static Collider PlaceUnit(Vector3 position)
+        {
+            GameObject unit = new GameObject("Unit");
+            unit.AddComponent<Unit>();
+            GameObject body = new GameObject("Torso");
+            body.transform.position = position;
+            body.transform.SetParent(unit.transform);
+            body.AddComponent<Rigidbody>();
+            return body.AddComponent<Collider>();
+        }
+
+        /// <summary>
+        /// A copy of a loaded weapon, projectile or explosion in the field, as the game makes one.
+        /// </summary>
+        public static GameObject Place(GameObject original, Vector3 position) => Object.Instantiate(original, position, Quaternion.identity, null);
+
+        public static void MeleeHit(GameObject weapon, Collider part, Vector3 point, float impulse)
+        {
+            Collision collision = new Collision
+            {
+                contacts = new[] { new ContactPoint { point = point, normal = -weapon.transform.forward } },
+                impulse = new Vector3(0, 0, impulse)
+            };
+            weapon.GetComponent<CollisionWeaponEffect>().DoEffect(part.transform, collision);
+        }
+
+        public static bool ProjectileHit(GameObject projectile, Collider hit) =>
+            projectile.GetComponent<ProjectileHitEffect>().DoEffect(new HitData { collider = hit, normal = -projectile.transform.forward, transform = hit.transform });
+
+        public static void ExplosionHit(GameObject explosion, GameObject hit)
+        {
+            explosion.GetComponent<ExplosionEffect>().DoEffect(hit);
+        }
+
+        /// <summary>
+        /// The splats standing under a transform, oldest first.
+        /// </summary>
+        public static Transform[] Splats(Transform under) =>
+            Enumerable.Range(0, under.childCount).Select(under.GetChild).Where(child => child.gameObject.name == "E_BloodSplat(Clone)").ToArray();
+
+        /// <summary>
+        /// The splat's first emitter's duration against the template's.
+        /// </summary>
+        public static float Scale(Transform splat, GameObject template) =>
+            splat.GetComponentInChildren<ParticleSystem>().main.duration / template.transform.GetComponentInChildren<ParticleSystem>().main.duration;
+
+        /// <summary>
         /// The settings menu's entry with this name, as the player finds it.
         /// </summary>
         public static SettingsInstance Entry(string name) =>

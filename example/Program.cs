@@ -53,6 +53,50 @@ namespace Example
                 string colour = team ? $"TeamColor (red {Name(plugin, team.redMaterial)}, blue {Name(plugin, team.blueMaterial)})" : "no TeamColor";
                 Console.WriteLine($"  {emitter}: {colour}, SetTeamColorOnStart: {(bool)obj.GetComponent<SetTeamColorOnStart>()}, renderer {Name(plugin, obj.GetComponent<Renderer>().material)}");
             }
+
+            Hits(content, template);
+        }
+
+        static void Hits(Content content, GameObject template)
+        {
+            Collider torso = Host.PlaceUnit(new Vector3(0, 1, 5));
+            GameObject sword = Host.Place(content.Sword, new Vector3(0, 1, 4));
+            GameObject arrow = Host.Place(content.Arrow, new Vector3(0, 1, 0));
+            GameObject blast = Host.Place(content.Explosion, new Vector3(1, 0, 5));
+            for (int frame = 0; frame < 10; frame++)
+            {
+                Engine.RunFrame(0.02f);
+            }
+
+            Hit("Sword hits the torso", torso.transform, template, () => Host.MeleeHit(sword, torso, new Vector3(0, 1.2f, 4.8f), 70f));
+            Hit("Sword hits the torso again at once", torso.transform, template, () => Host.MeleeHit(sword, torso, new Vector3(0, 1.2f, 4.8f), 70f));
+            bool returned = false;
+            Hit("Arrow hits the torso", torso.transform, template, () => returned = Host.ProjectileHit(arrow, torso));
+            Console.WriteLine($"  the arrow's DoEffect returned {returned}");
+            Collider ground = new GameObject("Ground").AddComponent<Collider>();
+            Hit("Arrow hits the ground", ground.transform, template, () => returned = Host.ProjectileHit(arrow, ground));
+            Console.WriteLine($"  the arrow's DoEffect returned {returned}");
+            Hit("Explosion hits the torso", torso.transform, template, () => Host.ExplosionHit(blast, torso.gameObject));
+
+            GameObject secondBlast = Host.Place(content.Explosion, new Vector3(5, 0, 5));
+            GameObject crate = new GameObject("Crate");
+            crate.AddComponent<Rigidbody>();
+            Hit("Second explosion hits a crate", crate.transform, template, () => Host.ExplosionHit(secondBlast, crate));
+            Console.WriteLine($"  the second explosion still stands: {(bool)secondBlast}; the first: {(bool)blast}");
+        }
+
+        static void Hit(string hit, Transform under, GameObject template, Action game)
+        {
+            int before = Host.Splats(under).Length;
+            game();
+            Transform[] splats = Host.Splats(under);
+            if (splats.Length == before)
+            {
+                Console.WriteLine($"{hit}: no splat");
+                return;
+            }
+            Transform splat = splats.Last();
+            Console.WriteLine($"{hit}: splat at {splat.position} under {under.gameObject.name}, first emitter's duration x{Host.Scale(splat, template):F2} of the template's");
         }
 
         static string Names(GlobalSettingsHandler settings) => string.Join(", ", settings.BugsSettings.Select(entry => $"\"{entry.settingName}\""));
