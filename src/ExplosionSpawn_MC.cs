@@ -43,12 +43,6 @@ namespace ZalneRen
                     inherit.curveMultiplier *= strength;
                 }
             }
-            else
-            {
-                // Any hit that fails the check destroys the whole GameObject this effect is on,
-                // not just the effect.
-                Destroy(base.gameObject);
-            }
         }
     }
 }

@@ -61,15 +61,21 @@ namespace Tests
         }
 
         [Fact]
-        public void ExplosionSplatsOnAUnitAndAWeakOneIsDestroyed()
+        public void ExplosionSplatsOnlyOnAUnitAndStandsAfterAMiss()
         {
-            Host.ExplosionHit(Host.Place(content.Explosion, Vector3.zero), torso.gameObject);
+            GameObject blast = Host.Place(content.Explosion, Vector3.zero);
+            GameObject crate = new GameObject("Crate");
+            crate.AddComponent<Rigidbody>();
+            Host.ExplosionHit(blast, crate);
+            Assert.True(blast);
+            Assert.Empty(Host.Splats(crate.transform));
+            Host.ExplosionHit(blast, torso.gameObject);
             AssertOneSplat(torso.transform, 100f / 600f * 6f * 10f);
 
             GameObject weak = Host.Place(content.Explosion, Vector3.zero);
             weak.GetComponent<Explosion>().force = 200f;
             Host.ExplosionHit(weak, torso.gameObject);
-            Assert.False(weak);
+            Assert.True(weak);
             Assert.Single(Host.Splats(torso.transform));
         }
     }
