@@ -47,6 +47,8 @@ namespace Example
 
             LandfallUnitDatabase.GetDatabase().WeaponList.Add(content.Sword);
             LandfallUnitDatabase.GetDatabase().WeaponList.Add(content.Bow);
+            // The bow's arrow is in the projectile list too.
+            LandfallUnitDatabase.AddProjectile(content.Arrow);
             LandfallUnitDatabase.AddProjectile(content.MovingProjectile);
             LandfallUnitDatabase.AddProjectile(content.StillProjectile);
             return content;

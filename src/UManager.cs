@@ -84,7 +84,7 @@ namespace ZalneRen
                         //
                         // Ranged
                         //
-                            if (wep.GetComponent<RangeWeapon>() && wep.GetComponent<RangeWeapon>().ObjectToSpawn && wep.GetComponent<RangeWeapon>().ObjectToSpawn.GetComponent<MoveTransform>())
+                            if (wep.GetComponent<RangeWeapon>() && wep.GetComponent<RangeWeapon>().ObjectToSpawn && wep.GetComponent<RangeWeapon>().ObjectToSpawn.GetComponent<MoveTransform>() && !wep.GetComponent<RangeWeapon>().ObjectToSpawn.GetComponent<ProjectileHitSpawn_MC>())
                             {
                                 // The spawner goes on the projectile the weapon fires rather than
                                 // on the weapon, because hits are reported by the projectile.
@@ -99,7 +99,7 @@ namespace ZalneRen
                     {
                         // Only projectiles that have a MoveTransform are given a spawner, because
                         // ProjectileHitSpawn_MC reads its velocity to size the spray.
-                        if (projectile.GetComponent<MoveTransform>())
+                        if (projectile.GetComponent<MoveTransform>() && !projectile.GetComponent<ProjectileHitSpawn_MC>())
                         {
                             ProjectileHitSpawn_MC script = projectile.AddComponent<ProjectileHitSpawn_MC>();
                             script.objectToSpawn = new ObjectToSpawn { objectToSpawn = SplatObject };

@@ -13,7 +13,7 @@ namespace Tests
         {
             MeleeWeaponSpawn_MC melee = content.Sword.GetComponent<MeleeWeaponSpawn_MC>();
             Assert.Equal(MeleeWeaponSpawn.Pos.ContactPoint, melee.pos);
-            Assert.Same(Template, content.Arrow.GetComponent<ProjectileHitSpawn_MC>().objectToSpawn.objectToSpawn);
+            Assert.Same(Template, Assert.Single(content.Arrow.GetComponentsInChildren<ProjectileHitSpawn_MC>()).objectToSpawn.objectToSpawn);
             Assert.Same(Template, content.MovingProjectile.GetComponent<ProjectileHitSpawn_MC>().objectToSpawn.objectToSpawn);
             Assert.Same(Template, content.Explosion.GetComponent<ExplosionSpawn_MC>().objectToSpawn);
             Assert.Null(content.StillProjectile.GetComponent<ProjectileHitSpawn_MC>());
