@@ -436,13 +436,13 @@ namespace ZalneRen
                     {
                         Destroy(SplatObject.transform.FindChildRecursive("tinysplats").gameObject.GetComponent<TeamColor>());
                         Destroy(SplatObject.transform.FindChildRecursive("tinysplats").gameObject.GetComponent<SetTeamColorOnStart>());
-                        SplatObject.transform.FindChildRecursive("tinysplats").GetComponentInChildren<Renderer>().material = midred;
+                        SplatObject.transform.FindChildRecursive("tinysplats").GetComponentInChildren<Renderer>().material = brightred;
                     }
                     if (SplatObject.transform.FindChildRecursive("bigsplats").gameObject.GetComponent<TeamColor>())
                     {
                         Destroy(SplatObject.transform.FindChildRecursive("bigsplats").gameObject.GetComponent<TeamColor>());
                         Destroy(SplatObject.transform.FindChildRecursive("bigsplats").gameObject.GetComponent<SetTeamColorOnStart>());
-                        SplatObject.transform.FindChildRecursive("bigsplats").GetComponentInChildren<Renderer>().material = midred;
+                        SplatObject.transform.FindChildRecursive("bigsplats").GetComponentInChildren<Renderer>().material = darkred;
                     }
                 }
             }

@@ -34,8 +34,9 @@ namespace Tests
         }
 
         [Fact]
-        public void EnableAddsTeamColourOnceAndDisableRestoresMidred()
+        public void EnableAddsTeamColourOnceAndDisableRestoresTheBuiltMaterials()
         {
+            Material[] built = Emitters.Select(name => Emitter(name).GetComponent<Renderer>().material).ToArray();
             OpenMenu();
             Host.Entry("Blood Team Color").ChangeValue(1);
             Host.Entry("Blood Team Color").ChangeValue(1);
@@ -52,8 +53,8 @@ namespace Tests
             {
                 Assert.Null(Emitter(name).GetComponent<TeamColor>());
                 Assert.Null(Emitter(name).GetComponent<SetTeamColorOnStart>());
-                Assert.Same(plugin.midred, Emitter(name).GetComponent<Renderer>().material);
             }
+            Assert.Equal(built, Emitters.Select(name => Emitter(name).GetComponent<Renderer>().material));
         }
 
         [Fact]
