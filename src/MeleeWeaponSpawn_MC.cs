@@ -46,7 +46,8 @@ namespace ZalneRen
 
         public override void DoEffect(Transform hitTransform, Collision collision)
         {
-            if (counter >= cd)
+            // A contact with no impulse spawns nothing, because the strength below divides by it.
+            if (counter >= cd && collision.impulse.magnitude > 0f)
             {
                 counter = 0;
                 // Forces the contact-point position whatever value the field holds.
@@ -76,7 +77,7 @@ namespace ZalneRen
                 }
 
                 // Strength is inversely proportional to the impulse. Example: an impulse of 70
-                // with BloodForce 1 gives 100/70×0.7 = 1.0. An impulse of 0 gives infinity.
+                // with BloodForce 1 gives 100/70×0.7 = 1.0.
                 float strength = 100f / collision.impulse.magnitude * 0.7f * UManager.BloodForce;
 
                 // The splat is parented to the unit that was hit so it moves with it.
