@@ -20,7 +20,6 @@ namespace ZalneRen
             if (hit.GetComponent<Rigidbody>() && hit.transform.root.GetComponent<Unit>() && base.GetComponent<Explosion>().damage > 0f && base.GetComponent<Explosion>().force > 200f)
             {
                 Quaternion spawnRotation = Quaternion.identity;
-                Vector3 vector = Vector3.zero;
 
                 // Strength is inversely proportional to force. Example: a force of 600 with
                 // BloodForce 1 gives 100/600×6 = 1.0. Because force must exceed 200, strength is
@@ -35,7 +34,6 @@ namespace ZalneRen
                         strength *= UnityEngine.Random.Range(1f, 4f);
 
                     var main = particle.main;
-                    var burst = particle.emission;
                     var inherit = particle.inheritVelocity;
 
                     main.duration *= strength;

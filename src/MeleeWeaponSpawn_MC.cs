@@ -92,7 +92,6 @@ namespace ZalneRen
                         strength *= UnityEngine.Random.Range(1f, 4f);
 
                     var main = particle.main;
-                    var burst = particle.emission;
                     var inherit = particle.inheritVelocity;
 
                     main.duration *= strength;

@@ -29,7 +29,6 @@ namespace ZalneRen
 			{
 				spawnRotation = Quaternion.LookRotation(hit.normal);
 			}
-			Vector3 vector = Vector3.zero;
 
 				// Strength is inversely proportional to projectile speed. Example: a speed of 40
 				// with BloodForce 1 gives 100/40×0.4 = 1.0.
@@ -43,7 +42,6 @@ namespace ZalneRen
 						strength *= UnityEngine.Random.Range(1f, 4f);
 
 					var main = particle.main;
-					var burst = particle.emission;
 					var inherit = particle.inheritVelocity;
 
 					main.duration *= strength;
