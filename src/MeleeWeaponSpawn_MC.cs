@@ -81,7 +81,7 @@ namespace ZalneRen
                 float strength = 100f / collision.impulse.magnitude * 0.7f * UManager.BloodForce;
 
                 // The splat is parented to the unit that was hit so it moves with it.
-                GameObject go = Instantiate(objectToSpawn, position, quaternion, (Transform)hitTransform);
+                GameObject go = Instantiate(objectToSpawn, position, quaternion, hitTransform);
                 ParticleSystem[] systems = go.GetComponentsInChildren<ParticleSystem>();
                 foreach (ParticleSystem particle in systems)
                 {

@@ -34,7 +34,7 @@ namespace ZalneRen
 				// with BloodForce 1 gives 100/40×0.4 = 1.0.
 				float strength = 100f / base.GetComponent<MoveTransform>().velocity.magnitude * 0.4f * UManager.BloodForce;
 
-				GameObject go = Instantiate(objectToSpawn.objectToSpawn, hit.transform.position, spawnRotation, (Transform)hit.transform);
+				GameObject go = Instantiate(objectToSpawn.objectToSpawn, hit.transform.position, spawnRotation, hit.transform);
 				ParticleSystem[] systems = go.GetComponentsInChildren<ParticleSystem>();
 				foreach (ParticleSystem particle in systems)
 				{

@@ -471,7 +471,7 @@ namespace ZalneRen
             };
             // The colour setting starts at 0, and BloodColor only runs on a change, so blood stays
             // red until the user enables team colour.
-            colour.OnValueChanged += new System.Action<int>(this.BloodColor);
+            colour.OnValueChanged += BloodColor;
             SettingsInstance intensity = new SettingsInstance
             {
                 currentSliderValue = 1f,
@@ -485,7 +485,7 @@ namespace ZalneRen
                 settingsType = SettingsInstance.SettingsType.Slider,
                 toolTip = "Controls how extreme blood damage is."
             };
-            intensity.OnSliderValueChanged += new System.Action<float>(this.BloodIntensity);
+            intensity.OnSliderValueChanged += BloodIntensity;
             // The game's settings array is copied into a list with the two new entries added, and
             // then written back to the private field. Each run of this coroutine appends the
             // entries again.
