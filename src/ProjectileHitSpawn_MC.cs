@@ -20,15 +20,15 @@ namespace ZalneRen
 		{
 			if (hit.collider && hit.collider.attachedRigidbody && hit.collider.attachedRigidbody.transform.root.GetComponent<Unit>())
 			{
-			Quaternion spawnRotation = Quaternion.identity;
-			if (objectToSpawn.spawnRotation == ObjectToSpawn.SpawnRotation.Forward)
-			{
-				spawnRotation = Quaternion.LookRotation(base.transform.forward);
-			}
-			if (objectToSpawn.spawnRotation == ObjectToSpawn.SpawnRotation.TowardsProjectile)
-			{
-				spawnRotation = Quaternion.LookRotation(hit.normal);
-			}
+				Quaternion spawnRotation = Quaternion.identity;
+				if (objectToSpawn.spawnRotation == ObjectToSpawn.SpawnRotation.Forward)
+				{
+					spawnRotation = Quaternion.LookRotation(base.transform.forward);
+				}
+				if (objectToSpawn.spawnRotation == ObjectToSpawn.SpawnRotation.TowardsProjectile)
+				{
+					spawnRotation = Quaternion.LookRotation(hit.normal);
+				}
 
 				// Strength is inversely proportional to projectile speed. Example: a speed of 40
 				// with BloodForce 1 gives 100/40×0.4 = 1.0.
@@ -48,8 +48,8 @@ namespace ZalneRen
 					main.startSpeedMultiplier *= strength;
 					inherit.curveMultiplier *= strength;
 				}
-					// Returns true only when blood was spawned.
-					return true;
+				// Returns true only when blood was spawned.
+				return true;
 			}
 			return false;
 		}

@@ -289,7 +289,7 @@ namespace ZalneRen
                     main.startRotation3D = true;
                     // Rotates the decal by -90 on X so it lies flat on the ground.
                     main.startRotationX = -90;
-            }
+                }
 
                 comment = "------------------------------------";
                 comment = "----- EMISSION SETTINGS ------------";
